@@ -538,6 +538,21 @@ namespace Practice1_Web.Models
             db.SaveChanges();
         }
 
+        public List<SaleItem> GetMonthSale(int month)
+        {
+            return ToSaleItems(db.Sales.Where(x => x.Date.Month == month).ToList());
+        }
+
+        public List<SaleItem> GetDaySale(int day)
+        {
+            return ToSaleItems(db.Sales.Where(x => x.Date.Day == day).ToList());
+        }
+
+        private List<SaleItem> ToSaleItems(List<Sale> sales)
+        {
+            return sales.Select(s => new SaleItem { Name = GetItem(s.ItemId).Name, Date = s.Date, Quantity = s.Quntity, Price = s.Price, Profit = s.Profit }).ToList();
+        }
+
         public void addBalance(double bal)
         {
             double BalanceNow = getBalance();

@@ -1,0 +1,8 @@
+namespace Practice1_Web.Models
+{
+    public class Category
+    {
+        public int Id { get; set; }
+        public string Name { get; set; }
+    }
+}
