@@ -343,8 +343,8 @@ namespace Practice1_Web.Controllers
                 return RedirectToAction("SignIn", "Home");
             }
 
-            Session["Category"] = id;
             item i = dbHandler.GetItem(id);
+            Session["Category"] = i.Category;
             return View(i);
         }
 
