@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Signs in to the running app as user pagecheck (added the README's way if missing) and requests each
-# page of pages.txt ("METHOD path [form data]"), failing on any answer of 400 or more: a Razor view that
+# page of pages.txt ("METHOD path [form data]", where {item}, {sale} and {category} stand for the
+# newest row's Id), failing on any answer of 400 or more: a Razor view that
 # does not compile shows up only here.
 set -e
 cd "$(dirname "$0")"
@@ -13,9 +14,11 @@ jar=$(mktemp)
 signed_in=$(curl -sL -o /dev/null -w '%{url_effective}' -c "$jar" -b "$jar" -d "UserName=pagecheck&Password=pagecheck" "$url/Home/SignIn")
 [ "$signed_in" = "$url/Admin/Index" ] || { echo "sign-in failed: $signed_in"; exit 1; }
 failed=0
-while read -r method page data; do
-    code=$(curl -s -o /dev/null -w '%{http_code}' -b "$jar" -X "$method" ${data:+-d "$data"} "$url/$page")
-    echo "$code $method $page"
+last() { PGPASSWORD=norbedex psql -qtA -h localhost -U norbedex -d norbedex -c "SELECT max(\"Id\") FROM \"$1\""; }
+while read -r line; do
+    set -- $(echo "$line" | sed "s/{item}/$(last items)/g; s/{sale}/$(last Sales)/g; s/{category}/$(last Categories)/g")
+    code=$(curl -s -o /dev/null -w '%{http_code}' -b "$jar" -X "$1" ${3:+-d "$3"} "$url/$2")
+    echo "$code $1 $2"
     [ "$code" -lt 400 ] || failed=1
 done < pages.txt
 exit $failed

@@ -279,6 +279,7 @@ namespace Practice1_Web.Models
         public List<Sale> SearchSale(string Name, int Quantity, string Date)
         {
             DateTime date;
+            int userId = UserIdOf(Name);
             if (Name == "" && Quantity == -1)
             {
                 date = DateTime.Parse(Date);
@@ -289,14 +290,14 @@ namespace Practice1_Web.Models
             //Filter only name and qunatity
             if (Name != "" && Quantity != -1)
             {
-                var sale = db.Sales.Where(x => x.UserId.Equals(Name) && x.Quntity == Quantity && x.DeliveryStatus.Equals("Not Del"));
+                var sale = db.Sales.Where(x => x.UserId == userId && x.Quntity == Quantity && x.DeliveryStatus.Equals("Not Del"));
                 return sale.ToList();
             }
             //Filter only Name
             if (Name != "")
             {
                 date = DateTime.Parse(Date);
-                var sale = db.Sales.Where(x => x.UserId.Equals(Name) && x.Date < date && x.DeliveryStatus.Equals("Not Del"));
+                var sale = db.Sales.Where(x => x.UserId == userId && x.Date < date && x.DeliveryStatus.Equals("Not Del"));
                 return sale.ToList();
             }
             //Filter only Qunatity
@@ -323,6 +324,7 @@ namespace Practice1_Web.Models
                 s.ItemId = i.Id;
                 s.Quntity = i.Quantity;
                 s.DeliveryStatus = "Not Del";
+                s.UserId = loginuser?.Id;
 
                 item actualItem = GetItem(i);
                 actualItem.Quantity=actualItem.Quantity-i.Quantity; 
@@ -475,7 +477,8 @@ namespace Practice1_Web.Models
 
         public List<item> GetSaleOfUser(string username)
         {
-            var ulist = db.Sales.Where(x => x.UserId.Equals(username)).Select(x => x);
+            int userId = UserIdOf(username);
+            var ulist = db.Sales.Where(x => x.UserId == userId).Select(x => x);
             var d = ulist.ToList();
             List<item> items = new List<item>();
             foreach (var u in d)
@@ -486,6 +489,11 @@ namespace Practice1_Web.Models
                 items.Add(i);
             }
             return items;
+        }
+
+        private int UserIdOf(string userName)
+        {
+            return db.users.Where(x => x.UserName == userName).Select(x => x.Id).FirstOrDefault();
         }
 
         public bool CheckEmail(string u)

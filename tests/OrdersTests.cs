@@ -1,0 +1,66 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Web.Mvc;
+using Practice1_Web.Controllers;
+using Practice1_Web.Models;
+using Xunit;
+
+namespace Practice1_Web.Tests
+{
+    public class OrdersTests
+    {
+        readonly AdminController admin;
+
+        public OrdersTests()
+        {
+            TestShop.Reset();
+            var db = new DbHandler();
+            db.Save(new user { UserName = "ali", Type = "admin" });
+            db.Save(new user { UserName = "sara" });
+            db.AddItem(new item { Name = "Bat", BuyingPrice = 100, Quantity = 10 });
+            db.Savelist(new List<item> { new item { Id = 1, Quantity = 2 } }, db.GetAUser("ali"));
+            db.Savelist(new List<item> { new item { Id = 1, Quantity = 3 } }, db.GetAUser("sara"));
+            admin = TestShop.Controller<AdminController>(db.GetAUser("ali"));
+        }
+
+        static int[] Ids(object sales)
+        {
+            return ((IEnumerable<Sale>)sales).Select(s => s.Id).ToArray();
+        }
+
+        [Fact]
+        public void OrdersListsPendingSalesToUsersWithAType()
+        {
+            Assert.Equal(new[] { 1, 2 }, Ids(((ViewResult)admin.Orders()).Model));
+            var untyped = TestShop.Controller<AdminController>(new user { UserName = "sara" });
+            Assert.Equal("Error", ((ViewResult)untyped.Orders()).ViewName);
+        }
+
+        [Fact]
+        public void EditSalesMarksTheOrderDelivered()
+        {
+            admin.EditSales(new Sale { Id = 1, DeliveryStatus = "Del" });
+            Assert.Equal("Del", new DbHandler().GetSale(1).DeliveryStatus);
+            Assert.Equal(new[] { 2 }, Ids(new DbHandler().GetPendingOrders()));
+        }
+
+        [Fact]
+        public void DeleteSaleRemovesTheOrder()
+        {
+            admin.DeleteSale(1);
+            Assert.Equal(new[] { 2 }, Ids(new DbHandler().GetSaleList()));
+        }
+
+        [Fact]
+        public void SearchOrderFindsByNameQuantityAndDate()
+        {
+            Assert.Equal(new[] { 1 }, Ids(admin.SearchOrder("ali", null, null).Data));
+            Assert.Equal(new[] { 2 }, Ids(admin.SearchOrder("sara", "3", null).Data));
+            Assert.Equal(new[] { 2 }, Ids(admin.SearchOrder(null, "3", null).Data));
+            Assert.Empty(Ids(admin.SearchOrder(null, null, DateTime.Today.ToString("yyyy-MM-dd")).Data));
+            Assert.Equal(new[] { 1, 2 }, Ids(admin.SearchOrder("null", "null", DateTime.Today.AddDays(1).ToString("yyyy-MM-dd")).Data));
+            Assert.Equal(new[] { 1, 2 }, Ids(admin.SearchOrder(null, null, null).Data));
+        }
+    }
+}
