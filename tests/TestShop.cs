@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Specialized;
 using System.Configuration;
 using System.IO;
 using System.Web;
@@ -41,7 +42,15 @@ namespace Practice1_Web.Tests
         class Context : HttpContextBase
         {
             readonly HttpSessionStateBase session = new Session();
+            readonly HttpRequestBase request = new Request();
             public override HttpSessionStateBase Session { get { return session; } }
+            public override HttpRequestBase Request { get { return request; } }
+        }
+
+        public class Request : HttpRequestBase
+        {
+            public readonly NameValueCollection Values = new NameValueCollection();
+            public override string this[string key] { get { return Values[key]; } }
         }
 
         class Session : HttpSessionStateBase
