@@ -138,6 +138,14 @@ namespace PostgresEF6
                 case DbExpressionKind.Limit:
                     var limit = (DbLimitExpression)e;
                     return "SELECT * FROM (" + Relation(limit.Argument) + ") AS " + Quote("L" + aliases++) + " LIMIT " + Sql(limit.Limit);
+                case DbExpressionKind.GroupBy:
+                    // Only a whole-set aggregate such as Max, whose argument names the group variable.
+                    var group = (DbGroupByExpression)e;
+                    if (group.Keys.Count > 0) throw new NotSupportedException("GroupBy keys");
+                    var columns = ((RowType)((CollectionType)group.ResultType.EdmType).TypeUsage.EdmType).Properties;
+                    return "SELECT " + string.Join(", ", group.Aggregates.Select((a, i) => ((DbFunctionAggregate)a).Function.Name.ToUpperInvariant()
+                        + "(" + Sql(a.Arguments[0]) + ") AS " + Quote(columns[i].Name)))
+                        + " FROM (" + Relation(group.Input.Expression) + ") AS " + Quote(group.Input.GroupVariableName);
                 default:
                     throw new NotSupportedException(e.ExpressionKind.ToString());
             }

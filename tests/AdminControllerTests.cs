@@ -60,6 +60,14 @@ namespace Practice1_Web.Tests
         }
 
         [Fact]
+        public void GetMaxIDCountsOnFromTheLastItemOrFromNone()
+        {
+            Assert.Equal(2, new DbHandler().GetMaxID());
+            TestShop.Reset();
+            Assert.Equal(1, new DbHandler().GetMaxID());
+        }
+
+        [Fact]
         public void EditAnItemSavesItsFields()
         {
             admin.EditAnItem(new item { Id = 1, Name = "Bat II", Price = 160, Quantity = 9, Category = 1 });

@@ -62,5 +62,23 @@ namespace Practice1_Web.Tests
             Assert.Equal(new[] { 1, 2 }, Ids(admin.SearchOrder("null", "null", DateTime.Today.AddDays(1).ToString("yyyy-MM-dd")).Data));
             Assert.Equal(new[] { 1, 2 }, Ids(admin.SearchOrder(null, null, null).Data));
         }
+
+        [Fact]
+        public void DeleteUsersRemovesTheUserAndTheirOrders()
+        {
+            var db = new DbHandler();
+            Assert.True(db.DeleteUsers("sara"));
+            Assert.Null(db.GetAUser("sara"));
+            Assert.Equal(new[] { 1 }, Ids(db.GetSaleList()));
+        }
+
+        [Fact]
+        public void GetSaleOfUserListsEachSaleWithItsQuantity()
+        {
+            var db = new DbHandler();
+            db.Savelist(new List<item> { new item { Id = 1, Quantity = 4 } }, db.GetAUser("ali"));
+            Assert.Equal(new[] { 2, 4 }, db.GetSaleOfUser("ali").Select(i => i.Quantity));
+            Assert.Equal(1, db.GetItem(1).Quantity);
+        }
     }
 }

@@ -115,7 +115,7 @@ namespace Practice1_Web.Models
         public int GetMaxID()
         {
             int id = 0;
-            id = db.items.Max(p => p.Id);
+            id = db.items.Max(p => (int?)p.Id) ?? 0;
             return id + 1;
         }
 
@@ -156,7 +156,7 @@ namespace Practice1_Web.Models
         public string GetPic(int i)
         {
             item im = db.items.FirstOrDefault(c => c.Id == i);
-            return im.Pic;
+            return im?.Pic;
         }
         public string GetCat(int i)
         {
@@ -390,6 +390,10 @@ namespace Practice1_Web.Models
         public bool DeleteSale(int id)
         {
             var sale = GetSale(id);
+            if (sale == null)
+            {
+                return false;
+            }
             db.Sales.Remove(sale);
             db.SaveChanges();
             return true;
@@ -462,7 +466,7 @@ namespace Practice1_Web.Models
             user ulist = db.users.FirstOrDefault(x => x.UserName.Equals(s));
             if (ulist != null)
             {
-                var saleu = db.Sales.Where(x => x.UserId == Convert.ToInt32(s));
+                var saleu = db.Sales.Where(x => x.UserId == ulist.Id);
                 foreach (var item in saleu)
                 {
                     db.Sales.Remove(item);
@@ -484,7 +488,7 @@ namespace Practice1_Web.Models
             foreach (var u in d)
             {
                 item i = new item();
-                i = GetItem(u.ItemId);
+                i = db.items.AsNoTracking().FirstOrDefault(x => x.Id == u.ItemId);
                 i.Quantity=u.Quntity;
                 items.Add(i);
             }
