@@ -33,6 +33,17 @@ namespace Practice1_Web.Tests
         }
 
         [Fact]
+        public void MoneyPagesSendVisitorsToSignIn()
+        {
+            var visitor = TestShop.Controller<AdminController>(null);
+            foreach (var page in new Func<ActionResult>[] { visitor.GetTodayProfit, visitor.GetTodayStatistics, visitor.Statistics,
+                visitor.GetMonthsSale, visitor.GetDaysSale, visitor.Load, () => visitor.AddLoad(new Load { Ufone = 5 }) })
+            {
+                Assert.Equal("SignIn", ((RedirectToRouteResult)page()).RouteValues["action"]);
+            }
+        }
+
+        [Fact]
         public void MonthAndDaySalesListTheSalesOfThatMonthOrDay()
         {
             var request = (TestShop.Request)admin.Request;

@@ -29,6 +29,11 @@ namespace Practice1_Web.Tests
             return ((IEnumerable<Sale>)sales).Select(s => s.Id).ToArray();
         }
 
+        object Search(string name, string quantity, string date)
+        {
+            return ((JsonResult)admin.SearchOrder(name, quantity, date)).Data;
+        }
+
         [Fact]
         public void OrdersListsPendingSalesToUsersWithAType()
         {
@@ -55,12 +60,14 @@ namespace Practice1_Web.Tests
         [Fact]
         public void SearchOrderFindsByNameQuantityAndDate()
         {
-            Assert.Equal(new[] { 1 }, Ids(admin.SearchOrder("ali", null, null).Data));
-            Assert.Equal(new[] { 2 }, Ids(admin.SearchOrder("sara", "3", null).Data));
-            Assert.Equal(new[] { 2 }, Ids(admin.SearchOrder(null, "3", null).Data));
-            Assert.Empty(Ids(admin.SearchOrder(null, null, DateTime.Today.ToString("yyyy-MM-dd")).Data));
-            Assert.Equal(new[] { 1, 2 }, Ids(admin.SearchOrder("null", "null", DateTime.Today.AddDays(1).ToString("yyyy-MM-dd")).Data));
-            Assert.Equal(new[] { 1, 2 }, Ids(admin.SearchOrder(null, null, null).Data));
+            Assert.Equal(new[] { 1 }, Ids(Search("ali", null, null)));
+            Assert.Equal(new[] { 2 }, Ids(Search("sara", "3", null)));
+            Assert.Equal(new[] { 2 }, Ids(Search(null, "3", null)));
+            Assert.Empty(Ids(Search(null, null, DateTime.Today.ToString("yyyy-MM-dd"))));
+            Assert.Equal(new[] { 1, 2 }, Ids(Search("null", "null", DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"))));
+            Assert.Equal(new[] { 1, 2 }, Ids(Search(null, null, null)));
+            Assert.Equal("SignIn", ((RedirectToRouteResult)TestShop.Controller<AdminController>(null).SearchOrder(null, null, null)).RouteValues["action"]);
+            Assert.Equal("Error", ((ViewResult)TestShop.Controller<AdminController>(new user { UserName = "sara" }).SearchOrder(null, null, null)).ViewName);
         }
 
         [Fact]

@@ -105,8 +105,17 @@ namespace Practice1_Web.Controllers
             }
         }
 
-        public JsonResult SearchOrder(string name, string quantity, string date) {
+        public ActionResult SearchOrder(string name, string quantity, string date) {
 
+            user user = (user)Session["user"];
+            if (Session["user"] == null)
+            {
+                return RedirectToAction("SignIn", "Home");
+            }
+            if (user.Type == null)
+            {
+                return View("Error");
+            }
             int Quantity = -1;
             if (quantity == null || quantity.Equals("null") || quantity.Equals("-1"))
             {
@@ -114,7 +123,7 @@ namespace Practice1_Web.Controllers
             }
             else
             {
-                Quantity = int.Parse(quantity);
+                int.TryParse(quantity, out Quantity);
             }
             if (name == null || name.Equals("null"))
             {
@@ -132,7 +141,7 @@ namespace Practice1_Web.Controllers
             }
             catch (Exception ex) {
                 ViewBag.ErrorCode = ex.StackTrace;
-                return null;
+                return View("Error");
             }
 
             List<Sale> list = new List<Sale>();
@@ -250,6 +259,10 @@ namespace Practice1_Web.Controllers
         }
 
         public ActionResult GetTodayProfit() {
+            if (Session["user"] == null)
+            {
+                return RedirectToAction("SignIn", "Home");
+            }
 
             double profit = dbHandler.GetTodayProfit();
             ViewBag.profit = profit;
@@ -263,21 +276,37 @@ namespace Practice1_Web.Controllers
             return View();
         }
         public ActionResult Statistics() {
+            if (Session["user"] == null)
+            {
+                return RedirectToAction("SignIn", "Home");
+            }
 
             return View();        
         }
         public ActionResult GetMonthsSale() {
+            if (Session["user"] == null)
+            {
+                return RedirectToAction("SignIn", "Home");
+            }
             int month = Convert.ToInt32(Request["month"]);
             List<SaleItem> si = dbHandler.GetMonthSale(month);
             return View(si);
         }
         public ActionResult GetDaysSale() {
+            if (Session["user"] == null)
+            {
+                return RedirectToAction("SignIn", "Home");
+            }
             int days = Convert.ToInt32(Request["day"]);
             List<SaleItem> sa = dbHandler.GetDaySale(days);
             return View("GetMonthsSale", sa);
         }
         public ActionResult GetTodayStatistics()
         {
+            if (Session["user"] == null)
+            {
+                return RedirectToAction("SignIn", "Home");
+            }
             double profit = dbHandler.GetTodayProfit();
             ViewBag.profit = profit;
 
@@ -286,11 +315,19 @@ namespace Practice1_Web.Controllers
         }
 
         public ActionResult Load() { 
+            if (Session["user"] == null)
+            {
+                return RedirectToAction("SignIn", "Home");
+            }
             Load load = dbHandler.GetCurrentLoad();
 
             return View(load);
         }
         public ActionResult AddLoad(Load load) {
+            if (Session["user"] == null)
+            {
+                return RedirectToAction("SignIn", "Home");
+            }
 
             dbHandler.UpdateLoad(load);
             return RedirectToAction("Load");
