@@ -58,6 +58,16 @@ namespace Practice1_Web.Tests
         }
 
         [Fact]
+        public void ChangesTakeOnlyPostsWithTheAntiForgeryToken()
+        {
+            foreach (var change in new[] { "DeleteSale", "EditSales", "AddCategory", "AddLoad" })
+            {
+                var action = typeof(AdminController).GetMethod(change);
+                Assert.True(action.IsDefined(typeof(HttpPostAttribute), false) && action.IsDefined(typeof(ValidateAntiForgeryTokenAttribute), false), change);
+            }
+        }
+
+        [Fact]
         public void SearchOrderFindsByNameQuantityAndDate()
         {
             Assert.Equal(new[] { 1 }, Ids(Search("ali", null, null)));

@@ -171,6 +171,8 @@ namespace Practice1_Web.Controllers
             return View(sale);
         }
 
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult EditSales(Sale s) {
 
             try
@@ -197,6 +199,8 @@ namespace Practice1_Web.Controllers
             }
         }
 
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult DeleteSale(int id)
         {
             try
@@ -323,6 +327,8 @@ namespace Practice1_Web.Controllers
 
             return View(load);
         }
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult AddLoad(Load load) {
             if (Session["user"] == null)
             {
@@ -359,6 +365,8 @@ namespace Practice1_Web.Controllers
             return View();
         }
 
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult AddCategory(Category cat) {
 
             user user = (user)Session["user"];
@@ -399,5 +407,6 @@ namespace Practice1_Web.Controllers
             string name = dbHandler.GetCat1(id);
             return RedirectToAction("ItemsOfACategory", new { category = name });
         }
+
     }
 }
