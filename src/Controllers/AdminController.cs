@@ -245,10 +245,10 @@ namespace Practice1_Web.Controllers
                 ViewBag.updated = "true";
             }
             catch (Exception ex) {
-                ViewBag.update = "false";
+                ViewBag.updated = "false";
             }
 
-            return RedirectToAction("ItemsOfACategory", new { category = "Mobile" });
+            return RedirectToAction("ItemsOfACategory", new { category = dbHandler.GetCat1(Convert.ToInt32(i.Category)) });
         }
 
         public ActionResult AddAnItem() {
@@ -408,5 +408,13 @@ namespace Practice1_Web.Controllers
             return RedirectToAction("ItemsOfACategory", new { category = name });
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                db.Dispose();
+            }
+            base.Dispose(disposing);
+        }
     }
 }
