@@ -15,12 +15,9 @@ signed_in=$(curl -sL -o /dev/null -w '%{url_effective}' -c "$jar" -b "$jar" -d "
 [ "$signed_in" = "$url/Admin/Index" ] || { echo "sign-in failed: $signed_in"; exit 1; }
 failed=0
 last() { PGPASSWORD=norbedex psql -qtA -h localhost -U norbedex -d norbedex -c "SELECT max(\"Id\") FROM \"$1\""; }
-token() {
-    curl -s -c "$jar" -b "$jar" "$url/Admin/AddNewCategory" | sed -n 's/.*name="__RequestVerificationToken" type="hidden" value="\([^"]*\)".*/\1/p' | head -n 1
-}
+token=$(curl -s -c "$jar" -b "$jar" "$url/Admin/AddNewCategory" | sed -n 's/.*name="__RequestVerificationToken" type="hidden" value="\([^"]*\)".*/\1/p' | head -n 1)
 while read -r line; do
-    [[ $line != *{token}* ]] || line=${line/\{token\}/$(token)}
-    set -- $(echo "$line" | sed "s/{item}/$(last items)/g; s/{sale}/$(last Sales)/g; s/{category}/$(last Categories)/g")
+    set -- $(echo "$line" | sed "s/{item}/$(last items)/g; s/{sale}/$(last Sales)/g; s/{category}/$(last Categories)/g; s/{token}/$token/g")
     code=$(curl -s -o /dev/null -w '%{http_code}' -b "$jar" -X "$1" ${3:+-d "$3"} "$url/$2")
     echo "$code $1 $2"
     [ "$code" -lt 400 ] || failed=1
