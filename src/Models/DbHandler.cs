@@ -12,8 +12,8 @@ namespace Practice1_Web.Models
 
         public bool Save(user u)
         {
-            var uuu = db.users.Add(u);
-            if (uuu != null)
+            var added = db.users.Add(u);
+            if (added != null)
             {
                 db.SaveChanges();
                 return true;
@@ -58,9 +58,8 @@ namespace Practice1_Web.Models
                 Category c = db.Categories.First(x => x.Name.Equals(name));
                 return c.Id;
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string stacktace = e.StackTrace;
                 return -1;
             }
         }
@@ -128,26 +127,20 @@ namespace Practice1_Web.Models
 
         public List<item> GetItemList()
         {
-            var iii2 = db.items.Select(x => x);
-            var mm = iii2.ToList();
-            return mm;
+            return db.items.ToList();
 
         }
 
 
         public List<item> GetBestSoldItems()
         {
-            var iii2 = db.items.Where(x => x.Name.Equals(x.Name)).Select(x => x);
-            var mm = iii2.ToList();
-            return mm;
+            return db.items.Where(x => x.Name.Equals(x.Name)).ToList();
 
         }
 
         public List<item> GetItemList(int category)
         {
-            var iii2 = db.items.Where(x => x.Category == category).Select(y => y);
-            var mm = iii2.ToList();
-            return mm;
+            return db.items.Where(x => x.Category == category).ToList();
 
         }
 
@@ -200,10 +193,10 @@ namespace Practice1_Web.Models
         {
             if (s != null)
             {
-                Sale og = db.Sales.First(x => x.Id == s.Id);
+                Sale stored = db.Sales.First(x => x.Id == s.Id);
                 if (s.DeliveryStatus.Equals("Del"))
                 {
-                    og.DeliveryStatus = "Del";
+                    stored.DeliveryStatus = "Del";
                 }
                 db.SaveChanges();
             }
@@ -245,31 +238,23 @@ namespace Practice1_Web.Models
         {
             if (Name == "" && Catag == 0)
             {
-                var iii = db.items.Where(u => u.Price < Maxprice && u.Price > Minprice).Select(x => x);
-                var mm = iii.ToList();
-                return mm;
+                return db.items.Where(u => u.Price < Maxprice && u.Price > Minprice).ToList();
             }
             //Filter only name
             else if (Catag == 0)
             {
 
-                var iii1 = db.items.Where(u => Name == u.Name && u.Price < Maxprice && u.Price > Minprice).Select(x => x);
-                var mm1 = iii1.ToList();
-                return mm1;
+                return db.items.Where(u => Name == u.Name && u.Price < Maxprice && u.Price > Minprice).ToList();
             }
             //Filter only Category
             else if (Name == "")
             {
-                var iii2 = db.items.Where(u => u.Category == Catag && u.Price < Maxprice && u.Price > Minprice).Select(x => x);
-                var mm2 = iii2.ToList();
-                return mm2;
+                return db.items.Where(u => u.Category == Catag && u.Price < Maxprice && u.Price > Minprice).ToList();
             }
             //Filter all
             else
             {
-                var iii3 = db.items.Where(u => Name == u.Name && Catag == u.Category && u.Price < Maxprice && u.Price > Minprice).Select(x => x);
-                var mm3 = iii3.ToList();
-                return mm3;
+                return db.items.Where(u => Name == u.Name && Catag == u.Category && u.Price < Maxprice && u.Price > Minprice).ToList();
             }
 
 
@@ -482,14 +467,12 @@ namespace Practice1_Web.Models
         public List<item> GetSaleOfUser(string username)
         {
             int userId = UserIdOf(username);
-            var ulist = db.Sales.Where(x => x.UserId == userId).Select(x => x);
-            var d = ulist.ToList();
+            var sales = db.Sales.Where(x => x.UserId == userId).ToList();
             List<item> items = new List<item>();
-            foreach (var u in d)
+            foreach (var sale in sales)
             {
-                item i = new item();
-                i = db.items.AsNoTracking().FirstOrDefault(x => x.Id == u.ItemId);
-                i.Quantity=u.Quntity;
+                item i = db.items.AsNoTracking().FirstOrDefault(x => x.Id == sale.ItemId);
+                i.Quantity=sale.Quntity;
                 items.Add(i);
             }
             return items;
