@@ -248,7 +248,7 @@ namespace Practice1_Web.Controllers
                 ViewBag.updated = "false";
             }
 
-            return RedirectToAction("ItemsOfACategory", new { category = dbHandler.GetCat1(Convert.ToInt32(i.Category)) });
+            return RedirectToAction("ItemsOfACategory", new { category = dbHandler.GetCatName(Convert.ToInt32(i.Category)) });
         }
 
         public ActionResult AddAnItem() {
@@ -404,7 +404,7 @@ namespace Practice1_Web.Controllers
             dbHandler.SellItem(i);
 
             int id = Convert.ToInt32(Session["Category"]);
-            string name = dbHandler.GetCat1(id);
+            string name = dbHandler.GetCatName(id);
             return RedirectToAction("ItemsOfACategory", new { category = name });
         }
 

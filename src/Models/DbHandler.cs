@@ -160,7 +160,7 @@ namespace Practice1_Web.Models
             }
             return null;
         }
-        public string GetCat1(int i)
+        public string GetCatName(int i)
         {
             Category c = db.Categories.FirstOrDefault(x => x.Id == i);
             if (c != null)
@@ -432,14 +432,14 @@ namespace Practice1_Web.Models
 
         public bool updateUser(user s)
         {
-            user Ulist = db.users.FirstOrDefault(x => x.UserName == s.UserName);
-            if (Ulist != null)
+            user stored = db.users.FirstOrDefault(x => x.UserName == s.UserName);
+            if (stored != null)
             {
-                Ulist.Password = s.Password;
-                Ulist.Type = s.Type;
-                Ulist.FullName = s.FullName;
-                Ulist.MobileNo = s.MobileNo;
-                Ulist.Email = s.Email;
+                stored.Password = s.Password;
+                stored.Type = s.Type;
+                stored.FullName = s.FullName;
+                stored.MobileNo = s.MobileNo;
+                stored.Email = s.Email;
                 db.SaveChanges();
                 return true;
             }
@@ -448,15 +448,15 @@ namespace Practice1_Web.Models
 
         public bool DeleteUsers(string s)
         {
-            user ulist = db.users.FirstOrDefault(x => x.UserName.Equals(s));
-            if (ulist != null)
+            user stored = db.users.FirstOrDefault(x => x.UserName.Equals(s));
+            if (stored != null)
             {
-                var saleu = db.Sales.Where(x => x.UserId == ulist.Id);
-                foreach (var item in saleu)
+                var sales = db.Sales.Where(x => x.UserId == stored.Id);
+                foreach (var item in sales)
                 {
                     db.Sales.Remove(item);
                 }
-                db.users.Remove(ulist);
+                db.users.Remove(stored);
                 db.SaveChanges();
                 return true;
 

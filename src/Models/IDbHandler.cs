@@ -88,7 +88,7 @@ namespace Practice1_Web.Models
 
         List<item> GetSaleOfUser(string i);
 
-        string GetCat1(int i);
+        string GetCatName(int i);
 
         List<Sale> GetPendingOrders();
 
