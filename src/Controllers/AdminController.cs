@@ -17,13 +17,11 @@ namespace Practice1_Web.Controllers
             dbHandler = d;
 
             ViewBag.category = dbHandler.GetCatlist();
-            Random r = new Random();
 
         }
         public ActionResult Index()
         {
 
-            user user = (user)Session["user"];
             if (Session["user"]==null)
             {
                 return RedirectToAction("SignIn", "Home");
@@ -36,7 +34,6 @@ namespace Practice1_Web.Controllers
         public ActionResult ItemsOfACategory(string category)
         {
 
-            user user = (user)Session["user"];
             if (Session["user"] == null)
             {
                 return RedirectToAction("SignIn", "Home");
@@ -60,7 +57,6 @@ namespace Practice1_Web.Controllers
         }
        
         public ActionResult Categories() {
-            user user = (user)Session["user"];
             if (Session["user"] == null)
             {
                 return RedirectToAction("SignIn", "Home");
@@ -72,7 +68,6 @@ namespace Practice1_Web.Controllers
 
         public ActionResult Messages() {
 
-            user user = (user)Session["user"];
             if (Session["user"] == null)
             {
                 return RedirectToAction("SignIn", "Home");
@@ -162,7 +157,6 @@ namespace Practice1_Web.Controllers
 
         public ActionResult EditSale(int id) {
 
-            user user = (user)Session["user"];
             if (Session["user"] == null)
             {
                 return RedirectToAction("SignIn", "Home");
@@ -230,7 +224,6 @@ namespace Practice1_Web.Controllers
 
 
 
-            user user = (user)Session["user"];
             if (Session["user"] == null)
             {
                 return RedirectToAction("SignIn", "Home");
@@ -253,7 +246,6 @@ namespace Practice1_Web.Controllers
 
         public ActionResult AddAnItem() {
 
-            user user = (user)Session["user"];
             if (Session["user"] == null)
             {
                 return RedirectToAction("SignIn", "Home");
@@ -342,7 +334,6 @@ namespace Practice1_Web.Controllers
         [HttpPost]
         public ActionResult AddItem(item i) {
 
-            user user = (user)Session["user"];
             if (Session["user"] == null)
             {
                 return RedirectToAction("SignIn", "Home");
@@ -356,7 +347,6 @@ namespace Practice1_Web.Controllers
 
         public ActionResult AddNewCategory() {
 
-            user user = (user)Session["user"];
             if (Session["user"] == null)
             {
                 return RedirectToAction("SignIn", "Home");
@@ -369,7 +359,6 @@ namespace Practice1_Web.Controllers
         [ValidateAntiForgeryToken]
         public ActionResult AddCategory(Category cat) {
 
-            user user = (user)Session["user"];
             if (Session["user"] == null)
             {
                 return RedirectToAction("SignIn", "Home");
@@ -382,7 +371,6 @@ namespace Practice1_Web.Controllers
 
         public ActionResult SellItem(int id) {
 
-            user user = (user)Session["user"];
             if (Session["user"] == null)
             {
                 return RedirectToAction("SignIn", "Home");
@@ -396,7 +384,6 @@ namespace Practice1_Web.Controllers
         [HttpPost]
         public ActionResult SellItem(item i) {
 
-            user user = (user)Session["user"];
             if (Session["user"] == null)
             {
                 return RedirectToAction("SignIn", "Home");
